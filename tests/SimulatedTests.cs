@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Agilent.Sa.Module.Control;
 using Xunit;
 
@@ -22,6 +23,31 @@ public class SimulatedTests
         Assert.Equal(LedStatus.Blink, module.GetLedStatus());
         Assert.Empty(modules.ErrorList);
         Assert.Empty(module.ErrorList);
+    }
+
+    [Fact]
+    public void WaiterTimingOutLeavesTheHolderItsMutex()
+    {
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        LedControlModule module = (LedControlModule)new SimulatedModuleContainer(null)[0];
+
+        Exception BlinkOnAnotherThread(LedStatus status)
+        {
+            Exception exception = null;
+            Thread thread = new Thread(() => exception = Record.Exception(() => module.LedBlink(status)));
+            thread.Start();
+            thread.Join();
+            return exception;
+        }
+
+        // this thread holds the mutex while a blink on another thread waits 10 seconds and times out
+        LedControlModule.GlobalMutex.Lock();
+        Assert.IsType<TimeoutException>(BlinkOnAnotherThread(LedStatus.On));
+        LedControlModule.GlobalMutex.Unlock();
+
+        Assert.Empty(LedControlModule.GlobalMutex.ErrorList);
+        Assert.Null(BlinkOnAnotherThread(LedStatus.Blink));
+        Assert.Equal(LedStatus.Blink, module.GetLedStatus());
     }
 
     [Fact]

@@ -167,8 +167,9 @@ internal abstract class LedControlModule :
         // Class data
 
         /// <summary>
-        /// The got mutex
+        /// The got mutex, per thread, as the mutex is owned by the thread that locked it
         /// </summary>
+        [ThreadStatic]
         public static bool GotMutex = false;
 
         /// <summary>
@@ -177,9 +178,10 @@ internal abstract class LedControlModule :
         public static bool IsValid = false;
 
         /// <summary>
-        /// The m_ Error List
+        /// The m_ Error List, per thread, of that thread's Lock and Unlock
         /// </summary>
-        private static List<string> m_ErrorList = new List<string>();
+        [ThreadStatic]
+        private static List<string> m_ErrorList;
 
         /// <summary>
         /// The m_ Mutex
@@ -256,7 +258,7 @@ internal abstract class LedControlModule :
         /// <value>The error list.</value>
         public static List<string> ErrorList
         {
-            get { return m_ErrorList; }
+            get { return m_ErrorList ?? (m_ErrorList = new List<string>()); }
         }
 
         #endregion Properties
@@ -270,7 +272,7 @@ internal abstract class LedControlModule :
         /// </summary>
         public static void ClearErrors()
         {
-            m_ErrorList.Clear();
+            ErrorList.Clear();
         }
 
         /// <summary>
@@ -300,7 +302,7 @@ internal abstract class LedControlModule :
             if (false == GotMutex)
             {
                 LogError("Lock timeout after 10 seconds.");
-                throw new TimeoutException(m_ErrorList.Last());
+                throw new TimeoutException(ErrorList.Last());
             }
         }
 
@@ -343,7 +345,7 @@ internal abstract class LedControlModule :
         private static void LogError(string error)
         {
             string id = "Error in GlobalMutex: ";
-            m_ErrorList.Add(id + error);
+            ErrorList.Add(id + error);
         }
 
         #endregion Methods
